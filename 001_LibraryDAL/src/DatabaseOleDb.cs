@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Data.OleDb;
+using System.Data;
+using System.Windows.Forms;
+using AutoMapper;
+
+namespace Library.DAL
+{
+    /// <summary>
+    /// Base for the OLE DB sources. Every call opens the shared connection and closes it again
+    /// before returning, so a connection that is already open makes Open throw.
+    /// </summary>
+    public class DatabaseOleDb : IDatabase
+    {
+        protected OleDbConnection m_con;
+
+        public DatabaseOleDb(string strConnectionString)
+        {
+            m_con = new OleDbConnection(strConnectionString);
+        }
+
+        public string ConnectionString
+        {
+            get { return m_con.ConnectionString; }
+            set { m_con.ConnectionString = value; }
+        }
+
+        /// <summary>
+        /// Returns false for any failure and drops the reason; the overload below returns it.
+        /// </summary>
+        public bool ConnectionTest()
+        {
+            try
+            {
+                m_con.Open();
+                m_con.Close();
+                return true;
+            }
+            catch (Exception) { return false; }
+        }
+
+        public bool ConnectionTest(out String strError)
+        {
+            try
+            {
+                m_con.Open();
+                m_con.Close();
+                strError = "";
+                return true;
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
+                return false;
+            }
+        }
+
+        public int ExecuteNonQuery(string strCommndText)
+        {
+            int nResult = -1;
+
+            OleDbCommand cmd = new OleDbCommand(strCommndText, m_con);
+            // A timeout of 0 lets a long command run without limit.
+            cmd.CommandTimeout = 0;
+
+            try
+            {
+                m_con.Open();
+                nResult = cmd.ExecuteNonQuery();
+                m_con.Close();
+            }
+            catch (Exception ex)
+            {
+                m_con.Close();
+                // The connection is closed before rethrowing. "throw ex" resets the stack trace to
+                // this line.
+                throw ex;
+            }
+            return nResult;
+        }
+
+        public int ExecuteNonQuery(string strStoredProcedureName, Dictionary<string, object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+
+        public object ExecuteScalar(string strCommndText)
+        {
+            object result = null;
+
+            OleDbCommand cmd = new OleDbCommand(strCommndText, m_con);
+            cmd.CommandTimeout = 0;
+
+            try
+            {
+                m_con.Open();
+                result = cmd.ExecuteScalar();
+                m_con.Close();
+            }
+            catch (Exception ex)
+            {
+                m_con.Close();
+                throw ex;
+            }
+            return result;
+        }
+
+        public object ExecuteScalar(string strStoredProcedureName,Dictionary<string,object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+
+        /// <summary>
+        /// A first cell that holds NULL comes back as DBNull, not null, and still counts as found;
+        /// only an empty result gives false.
+        /// </summary>
+        public bool IsDataFound(string strCommndText)
+        {
+            return ExecuteScalar(strCommndText) != null;
+        }
+
+        public bool IsDataFound(string strStoredProcedureName, Dictionary<string, object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+        
+        /// <summary>
+        /// Returns null when there are no rows, otherwise the first row's visible columns in order.
+        /// </summary>
+        public object[] GetFirstRecordData(string strCommndText)
+        {
+            object[] data = null;
+
+            OleDbCommand cmd = new OleDbCommand(strCommndText, m_con);
+            cmd.CommandTimeout = 0;
+
+            try
+            {
+                m_con.Open();
+                OleDbDataReader rdr = cmd.ExecuteReader();
+
+                if (rdr.Read())
+                {
+                    data = new object[rdr.VisibleFieldCount];
+                    for (int i = 0; i < rdr.VisibleFieldCount; i++)
+                        data[i] = rdr[i];
+                }
+
+                rdr.Close();
+                m_con.Close();
+            }
+            catch (Exception ex)
+            {
+                m_con.Close();
+                throw ex;
+            }
+            return data;
+        }
+
+        public object[] GetFirstRecordData(string strStoredProcedureName, Dictionary<string, object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+
+        public T GetFirstRecordData<T>(string strCommndText)
+        {
+            T t = default(T);
+            OleDbCommand cmd = new OleDbCommand(strCommndText, m_con);
+            cmd.CommandTimeout = 0;
+
+            try
+            {
+                m_con.Open();
+                OleDbDataReader rdr = cmd.ExecuteReader();
+
+                // The result stays default(T) when there are no rows.
+                if (rdr.HasRows)
+                {
+                    Mapper.CreateMap<IDataReader, T >();
+                    t = Mapper.DynamicMap<IDataReader, T>(rdr);
+                }
+
+                rdr.Close();
+                m_con.Close();
+            }
+            catch (Exception ex)
+            {
+                m_con.Close();
+                throw ex;
+            }
+            return t ;
+        }
+
+        public T GetFirstRecordData<T>(string strStoredProcedureName, Dictionary<string, object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+
+        }
+
+        /// <summary>
+        /// With no rows this returns an empty array, not null.
+        /// </summary>
+        public object[][] GetRecordsData(string strCommndText)
+        {
+            List <object[]> dataRows= new List<object[]>();
+
+            OleDbCommand cmd = new OleDbCommand(strCommndText, m_con);
+            cmd.CommandTimeout = 0;
+
+            try
+            {
+                m_con.Open();
+                OleDbDataReader rdr = cmd.ExecuteReader();
+
+                while (rdr.Read())
+                {
+                    object[] data = new object[rdr.VisibleFieldCount];
+                    for (int i = 0; i < rdr.VisibleFieldCount; i++)
+                        data[i] = rdr[i];
+
+                    dataRows.Add(data);
+                }
+
+                rdr.Close();
+                m_con.Close();
+            }
+            catch (Exception ex)
+            {
+                m_con.Close();
+                throw ex;
+            }
+            return dataRows.ToArray();
+        }
+
+        public object[][] GetRecordsData(string strStoredProcedureName, Dictionary<string, object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+
+        public IEnumerable<T> GetRecordsData<T>(string strCommndText)
+        {
+            IEnumerable<T> list = null;
+            OleDbCommand cmd = new OleDbCommand(strCommndText, m_con);
+            cmd.CommandTimeout = 0;
+
+            try
+            {
+                m_con.Open();
+                OleDbDataReader rdr = cmd.ExecuteReader();
+
+                // With no rows this returns null, not an empty sequence; callers must check for
+                // it.
+                if (rdr.HasRows)
+                {
+                    list = Mapper.DynamicMap<IDataReader, IEnumerable<T>>(rdr);
+                }
+
+                rdr.Close();
+                m_con.Close();
+            }
+            catch (Exception ex)
+            {
+                m_con.Close();
+                throw ex;
+            }
+
+            return list;
+        }
+
+        public IEnumerable<T> GetRecordsData<T>(string strStoredProcedureName, Dictionary<string, object> dicParameters)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+
+        /// <summary>
+        /// Subclasses override this to return their own table type.
+        /// </summary>
+        public virtual ITable CreateTable()
+        {
+            return new TableOleDb(m_con);
+        }
+
+        /// <summary>
+        /// Always returns a TableOleDb, whatever the subclass.
+        /// </summary>
+        public ITable LoadTable(string strCommandText, bool bIsTableUpdatable)
+        {
+            return new TableOleDb(m_con, strCommandText, bIsTableUpdatable);
+        }
+
+        public ITable LoadTable(string strStoredProcedureName, Dictionary<string, object> dicParameters, bool bIsTableUpdatable)
+        {
+            throw new NotImplementedException("Can not execute stored procedure over ole database.");
+        }
+    }
+}
