@@ -35,7 +35,7 @@ namespace Library.DAL
         public DataView DefaultDataView { get { return m_dt.DefaultView; } }
         public BindingSource DefaultBindingSource { get { return m_bs; } }
 
-        public int Load(string strCommandText, bool bIsTableUpdatable)
+        public virtual int Load(string strCommandText, bool bIsTableUpdatable)
         {
             m_da.SelectCommand.CommandText = strCommandText;
             m_da.SelectCommand.CommandTimeout = 0;
@@ -76,7 +76,7 @@ namespace Library.DAL
             throw new NotImplementedException("Can not execute stored procedure over ole database.");
         }
 
-        public int Refresh(bool bPreserveChanges)
+        public virtual int Refresh(bool bPreserveChanges)
         {
 
             DataTable dt2 = new DataTable();
@@ -88,7 +88,7 @@ namespace Library.DAL
             return m_dt.Rows.Count;
         }
 
-        public int Save()
+        public virtual int Save()
         {
             return m_da.Update(m_dt);
         }
@@ -134,7 +134,7 @@ namespace Library.DAL
                 OleDbCommand cmd = m_con.CreateCommand();
                 cmd.CommandText = strCmnd;
                 for (int i = 0; i < pk.Length; i++)
-                    cmd.Parameters.AddWithValue("?", pk[i]);
+                    cmd.Parameters.AddWithValue("?", pk[i] ?? DBNull.Value);
                 OleDbDataReader rdr2 = cmd.ExecuteReader();
                 // If the row was deleted elsewhere, Read returns false and the indexer below
                 // throws.
