@@ -66,6 +66,9 @@ namespace Library.LibraryBLL.DataFile
 		/// </summary>
 		public void Create()
 		{
+			// A table already loaded from another file (ChangeLanguage) is emptied of its rows and
+			// columns first, so the new file starts empty.
+			_dataTable.Reset();
 			_dataTable.TableName = typeof(T).Name;
 
 			foreach (PropertyInfo pi in typeof(T).GetProperties())

@@ -274,7 +274,8 @@ namespace Library.LibraryBLL.Base.Documents
                 return null;
             DocumentQuranDTO currentDTO = new DocumentQuranDTO()
             {
-                QeraId = (int)objData[0],
+                QeraId = qeraId,
+                PageNum = (int)objData[0],
                 SuraId = (int)objData[1],
                 AyaNum = (int)objData[2],
                 WordId = (int)objData[3]

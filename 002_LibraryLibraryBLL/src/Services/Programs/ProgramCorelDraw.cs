@@ -53,7 +53,7 @@ namespace Library.LibraryBLL.Services.Programs
                     {
                         // The pending run is written with the style it was collected under, before
                         // the style variables move to the new item.
-                        Write(shape, ref startIndex, text.Replace("\r\n", "\\r\\n"), fontName, fontSize, isFontBold, color);
+                        Write(shape, ref startIndex, text, fontName, fontSize, isFontBold, color);
                         text = "";
                         fontName = item.FontName;
                         fontSize = item.Fontsize;

@@ -15,5 +15,6 @@ namespace Library.LibraryBLL.Services.Programs
         Illustrator,
         [Description("Mircosoft PowerPoint")]
         MsPowerPoint,
+        CorelDraw,
     }
 }

@@ -497,7 +497,7 @@ namespace Library.LibraryBLL.Services.Qeraat
                                 AddToExportList(listExports, ExportType.Introduction, string.Format("&#{0};&nbsp;&#{1}; ", 0xF8DB, 0xF8DC), currentFontName, options.QuranFontSize, options.QuranColor, options.IsQuranBold, word.PageNo, word.LineNo, isUnicode, program);
                         }
                     }
-                    if (options.QuranPracket != Brackets.None)
+                    if (options.QuranPracket != Prackets.None)
                     {
                         // Bracket glyphs come in pairs: this opening code point uses 2*b-1 +
                         // 0xFD5E, and the closing one uses 0xFD5D. Example: b=1 gives 0xFD5F to
@@ -540,7 +540,7 @@ namespace Library.LibraryBLL.Services.Qeraat
 
         private void AddSuraPracketAndTakhreej(List<ExportDTO> exports, string takhreejSura, int takhreejVerseBegin, int takhreejVerseEnd, OptionsDTO options, string fontName, int pageNum, int lineNum, bool isUnicode, ProgramType program)
         {
-            if (options.QuranPracket != Brackets.None)
+            if (options.QuranPracket != Prackets.None)
             {
                 if (isUnicode)
                     AddToExportList(exports, ExportType.Prackets, string.Format("&#160;&#{0}; ", (int)options.QuranPracket + ((int)options.QuranPracket - 1) + 0xFD5D), fontName, options.QuranFontSize, options.QuranColor, options.IsQuranBold, pageNum, lineNum, isUnicode, program);
