@@ -65,15 +65,15 @@ namespace MushafPublisherWpf
                 if (rbTakhreejLineNone.IsChecked.Value)
                     return TakhreejLine.None;
                 else if (rbTakhreejLineSame.IsChecked.Value)
-                    return TakhreejLine.HtmlLinkSameSheet;
+                    return TakhreejLine.Same;
                 else
-                    return TakhreejLine.NewSheet;
+                    return TakhreejLine.New;
             }
             set {
-                // Values other than None and HtmlLinkSameSheet select the new-sheet button.
+                // Values other than None and Same select the new-sheet button.
                 if (value == TakhreejLine.None)
                     rbTakhreejLineNone.IsChecked = true;
-                else if (value == TakhreejLine.HtmlLinkSameSheet)
+                else if (value == TakhreejLine.Same)
                     rbTakhreejLineSame.IsChecked = true;
                 else
                     rbTakhreejLineNew.IsChecked = true;
@@ -772,8 +772,8 @@ namespace MushafPublisherWpf
             // The help popup is shown only for the two Adobe programs.
             switch ((ProgramType)cmbProgram.SelectedValue)
             {
-                case ProgramType.AdobeIllustration:
-                case ProgramType.AdobePhotoshop:
+                case ProgramType.Illustrator:
+                case ProgramType.Photoshop:
                     popupProgramsHelp.IsOpen = true;
                     break;
                 default:
@@ -792,10 +792,10 @@ namespace MushafPublisherWpf
             // folder. For any other program the popup simply closes.
             switch ((ProgramType)cmbProgram.SelectedValue)
             {
-                case ProgramType.AdobePhotoshop:
+                case ProgramType.Photoshop:
                     System.Diagnostics.Process.Start(AppDomain.CurrentDomain.BaseDirectory + "Data\\" + lang + "\\Help_Photoshop.pdf");
                     break;
-                case ProgramType.AdobeIllustration:
+                case ProgramType.Illustrator:
                     System.Diagnostics.Process.Start(AppDomain.CurrentDomain.BaseDirectory + "Data\\" + lang + "\\Help_illustrator.pdf");
                     break;
             }
@@ -1015,19 +1015,19 @@ namespace MushafPublisherWpf
             else
             {
                 int langId = Library.LibraryBLL.Singleton.Instance.Languages.LangugaeId;
-                // The All button maps to SearchTextWords.One. The other defaults are the Text type
+                // The defaults are all words, the Exact type
                 // and Disordered order.
-                var typeWords = SearchTextWords.One;
+                var typeWords = SearchTextWords.All;
                 if (rbSearchWordsAny.IsChecked == true)
                     typeWords = SearchTextWords.Any;
-                var typeType = SearchTextType.Text;
+                var typeType = SearchTextType.Exact;
                 if (rbSearchTypeStem.IsChecked == true)
                     typeType = SearchTextType.Stem;
                 else if (rbSearchTypeRoot.IsChecked == true)
                     typeType = SearchTextType.Root;
                 var typeOrder = SearchTextOrder.Disordered;
                 if (rbSearchOrderSemiordered.IsChecked == true)
-                    typeOrder = SearchTextOrder.Semioredered;
+                    typeOrder = SearchTextOrder.Semiordered;
                 else if (rbSearchOrderOrdered.IsChecked == true)
                     typeOrder = SearchTextOrder.Ordered;
 
