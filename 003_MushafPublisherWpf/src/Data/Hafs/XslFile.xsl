@@ -16,7 +16,7 @@
           .Header { font-family: 'Traditional Arabic'; font-size: 16pt; overflow: hidden; border-bottom: 1px solid #999999; }
           .Sura { float: right; }
           .Part { float: left; }
-          .Line { font-size: 24pt; line-height: 1.9; white-space: nowrap; }
+          .Line { font-size: 22pt; line-height: 1.9; }
           .Footer { font-family: 'Traditional Arabic'; font-size: 14pt; border-top: 1px solid #999999; }
           .HitAya { background-color: #FFF2B3; }
           .HitScope { background-color: #D6EBFF; }
