@@ -199,34 +199,15 @@ namespace Library.Tests
             return (PageJobs)domain.CreateInstanceAndUnwrap(typeof(PageJobs).Assembly.FullName, typeof(PageJobs).FullName);
         });
 
-        [Fact]
-        public void Document_LoadByPage_GivesThePageHtmlWithItsWordsAndMarks()
+        [Theory]
+        [InlineData("Document_LoadByPage_GivesThePageHtmlWithItsWordsAndMarks")]
+        [InlineData("Document_NextAndPreviousPage_StopAtTheLastAndFirstPage")]
+        [InlineData("Document_LoadBySuraAya_AndByWord_ShowThePageOfTheVerseOrWord")]
+        [InlineData("Document_GetByWord_FindsTheWordWithoutMovingThePage")]
+        [InlineData("Document_AMissingPage_ReturnsFalseAndKeepsTheCurrentPage")]
+        public void Document_PageJobs(string job)
         {
-            Assert.Null(Pages.Value.Run("Document_LoadByPage_GivesThePageHtmlWithItsWordsAndMarks"));
-        }
-
-        [Fact]
-        public void Document_NextAndPreviousPage_StopAtTheLastAndFirstPage()
-        {
-            Assert.Null(Pages.Value.Run("Document_NextAndPreviousPage_StopAtTheLastAndFirstPage"));
-        }
-
-        [Fact]
-        public void Document_LoadBySuraAya_AndByWord_ShowThePageOfTheVerseOrWord()
-        {
-            Assert.Null(Pages.Value.Run("Document_LoadBySuraAya_AndByWord_ShowThePageOfTheVerseOrWord"));
-        }
-
-        [Fact]
-        public void Document_GetByWord_FindsTheWordWithoutMovingThePage()
-        {
-            Assert.Null(Pages.Value.Run("Document_GetByWord_FindsTheWordWithoutMovingThePage"));
-        }
-
-        [Fact]
-        public void Document_AMissingPage_ReturnsFalseAndKeepsTheCurrentPage()
-        {
-            Assert.Null(Pages.Value.Run("Document_AMissingPage_ReturnsFalseAndKeepsTheCurrentPage"));
+            Assert.Null(Pages.Value.Run(job));
         }
 
         /// <summary>
