@@ -21,6 +21,14 @@ namespace Library.Tests
         public int NotInTable { get; set; }
     }
 
+    public class NodeDTO
+    {
+        public int ID { get; set; }
+        public string Title { get; set; }
+        public int ParentID { get; set; }
+        public bool IsLeaf { get; set; }
+    }
+
     public class BusinessLayerTests
     {
         private static string NewFolder()
@@ -101,6 +109,46 @@ namespace Library.Tests
 
             Assert.Equal(2, list.FindByColumn("Name", "banana"));
             Assert.Equal(-1, list.FindByColumn("Name", "apple"));
+        }
+
+        [Fact]
+        public void ResultSetTree_LoadsChildrenAnItemAndWholeOrPartWordMatches()
+        {
+            string folder = NewFolder();
+            string script = Path.Combine(folder, "Nodes.sql");
+            File.WriteAllText(script,
+                "CREATE TABLE Nodes (ID INTEGER PRIMARY KEY, Title TEXT, ParentID INTEGER, IsLeaf BOOLEAN, Hidden INTEGER);\n" +
+                "INSERT INTO Nodes VALUES (1, 'Fruits', 0, 0, 0);\n" +
+                "INSERT INTO Nodes VALUES (2, 'red apple', 1, 1, 0);\n" +
+                "INSERT INTO Nodes VALUES (3, 'green apples', 1, 1, 0);\n" +
+                "INSERT INTO Nodes VALUES (4, 'apple pie', 1, 1, 0);\n" +
+                "INSERT INTO Nodes VALUES (5, 'Sweets', 0, 0, 0);\n" +
+                "INSERT INTO Nodes VALUES (6, 'apple tart', 5, 1, 1);\n");
+            IDatabase db = Singleton.OpenDatabase(Path.Combine(folder, "Nodes.db"), script);
+            var tree = new ResultSetTree<NodeDTO>(db.CreateTable(), "ID", "Title", "ParentID", "IsLeaf", "Nodes",
+                "ID, Title, ParentID, IsLeaf", "(Hidden = 0)", "ID", 0, true);
+
+            tree.LoadByParentID(1);
+            Assert.Equal(3, tree.RowsCount);
+            Assert.Equal(3L, Convert.ToInt64(tree.GetID(1)));
+            Assert.Equal("green apples", tree.GetText(1));
+            Assert.Equal(1L, Convert.ToInt64(tree.GetParentID(1)));
+            Assert.Equal(true, tree.GetIsLeaf(1));
+            NodeDTO pie = tree[2];
+            Assert.Equal(4, pie.ID);
+            Assert.Equal("apple pie", pie.Title);
+            Assert.Null(tree[3]);
+
+            tree.LoadByID(5);
+            Assert.Equal("Sweets", tree.GetText(0));
+            Assert.Equal(false, tree.GetIsLeaf(0));
+
+            // A whole word skips "apples", the start id skips "red apple", and the fixed condition
+            // keeps the hidden "apple tart" out.
+            tree.LoadByText("apple", false, false, 2);
+            Assert.Equal(new[] { "apple pie" }, Enumerable.Range(0, tree.RowsCount).Select(tree.GetText));
+            tree.LoadByText("apple", true, false, null);
+            Assert.Equal(new[] { "red apple", "green apples", "apple pie" }, Enumerable.Range(0, tree.RowsCount).Select(tree.GetText));
         }
 
         [Fact]
