@@ -174,8 +174,9 @@ namespace Library.DAL
                 m_con.Open();
                 OleDbDataReader rdr = cmd.ExecuteReader();
 
-                // The result stays default(T) when there are no rows.
-                if (rdr.HasRows)
+                // The result stays default(T) when there are no rows; AutoMapper maps the reader's
+                // current record, so the first one is read here.
+                if (rdr.Read())
                 {
                     Mapper.CreateMap<IDataReader, T >();
                     t = Mapper.DynamicMap<IDataReader, T>(rdr);

@@ -6,16 +6,15 @@ namespace Library.DAL
     public class DatabaseOracle : DatabaseOleDb
     {
         /// <summary>
-        /// No provider is named in this string, so OLE DB must get it from elsewhere before Open
-        /// can succeed.
+        /// Uses Microsoft's OLE DB provider for Oracle (MSDAORA).
         /// </summary>
         public DatabaseOracle(string strDataSource)
-            : base("Data Source=" + strDataSource + "; Integrated Security=yes;")
+            : base("Provider=MSDAORA; Data Source=" + strDataSource + "; Integrated Security=yes;")
         { 
         }
 
         public DatabaseOracle(string strDataSource,string strUserID, string strPassword)
-            : base("Data Source=" + strDataSource + "; User Id=" + strUserID + "; Password=" + strPassword + "; Integrated Security=no;")
+            : base("Provider=MSDAORA; Data Source=" + strDataSource + "; User Id=" + strUserID + "; Password=" + strPassword + "; Integrated Security=no;")
         { 
         }
     }

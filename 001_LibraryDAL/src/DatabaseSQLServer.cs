@@ -25,10 +25,10 @@ namespace Library.DAL
 
         public DatabaseSQLServer(string strDataSource, string strInitialCatalog)
         {
-            // This overload always signs in as sa with an empty password. The values are joined
+            // This overload signs in with the Windows account of the process. The values are joined
             // straight into the connection string, so a ';' inside any argument adds further
             // keywords.
-            m_con = new SqlConnection("Data Source=" + strDataSource + "; Initial Catalog=" + strInitialCatalog + "; User ID=sa; Password=;");
+            m_con = new SqlConnection("Data Source=" + strDataSource + "; Initial Catalog=" + strInitialCatalog + "; Integrated Security=True;");
         }
 
         public DatabaseSQLServer(string strDataSource, string strInitialCatalog, string strPassword)
@@ -302,15 +302,14 @@ namespace Library.DAL
 
 
                 SqlDataReader dr = cmdQuery.ExecuteReader();
-                // HasRows leaves the default of T, such as null or zero, when the query returns
+                // Read leaves the default of T, such as null or zero, when the query returns
                 // nothing.
-                if (dr.HasRows)
+                if (dr.Read())
                 {
                     // CreateMap runs again on every call and changes the static global Mapper
                     // configuration that the whole process shares.
                     Mapper.CreateMap<IDataReader, T>();
-                    // DynamicMap is handed the reader before any Read call. It decides for itself
-                    // which row it maps.
+                    // DynamicMap maps the reader's current record, the first one read above.
                     returnValue = Mapper.DynamicMap<IDataReader, T>(dr);
                 }
 
@@ -343,7 +342,7 @@ namespace Library.DAL
                 m_con.Open();
 
                 SqlDataReader dr = cmdQuery.ExecuteReader();
-                if (dr.HasRows)
+                if (dr.Read())
                 {
 
                     Mapper.CreateMap<IDataReader, T>();

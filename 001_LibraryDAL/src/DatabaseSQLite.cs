@@ -72,7 +72,7 @@ namespace Library.DAL
         {
             int nResult = -1;
 
-            SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
+            using SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
             cmd.CommandTimeout = 0;
 
             try
@@ -100,7 +100,7 @@ namespace Library.DAL
         {
             object result = null;
 
-            SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
+            using SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
             cmd.CommandTimeout = 0;
 
             try
@@ -143,7 +143,7 @@ namespace Library.DAL
         {
             object[] data = null;
 
-            SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
+            using SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
             cmd.CommandTimeout = 0;
             
             try
@@ -177,7 +177,7 @@ namespace Library.DAL
         public T GetFirstRecordData<T>(string strCommndText)
         {
             T t = default(T);
-            SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
+            using SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
             cmd.CommandTimeout = 0;
 
             try
@@ -186,8 +186,8 @@ namespace Library.DAL
                 SQLiteDataReader rdr = cmd.ExecuteReader();
 
                 // The result stays default(T) when there are no rows; AutoMapper maps the reader's
-                // current record.
-                if (rdr.HasRows)
+                // current record, so the first one is read here.
+                if (rdr.Read())
                 {
                     Mapper.CreateMap<IDataReader, T >();
                     t = Mapper.DynamicMap<IDataReader, T>(rdr);
@@ -216,7 +216,7 @@ namespace Library.DAL
         public object[][] GetRecordsData(string strCommndText)
         {
             List<object[]> dataRows = new List<object[]>();
-            SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
+            using SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
             cmd.CommandTimeout = 0;
 
             try
@@ -252,7 +252,7 @@ namespace Library.DAL
         public IEnumerable<T> GetRecordsData<T>(string strCommndText)
         {
             IEnumerable<T> list = null;
-            SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
+            using SQLiteCommand cmd = new SQLiteCommand(strCommndText, m_con);
             cmd.CommandTimeout = 0;
 
             try

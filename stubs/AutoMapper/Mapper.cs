@@ -20,8 +20,8 @@ namespace AutoMapper
         }
 
         /// <summary>
-        /// From an IDataReader: a T maps the reader's next (first) record, an IEnumerable&lt;T&gt;
-        /// maps every remaining record.
+        /// From an IDataReader: a T maps the reader's current record, so the caller reads to it
+        /// first; an IEnumerable&lt;T&gt; maps every remaining record.
         /// </summary>
         public static TDestination DynamicMap<TSource, TDestination>(TSource source)
         {
@@ -29,7 +29,7 @@ namespace AutoMapper
             var destination = typeof(TDestination);
             Type itemType = destination.IsGenericType && destination.GetGenericTypeDefinition() == typeof(IEnumerable<>) ? destination.GetGenericArguments()[0] : null;
             if (itemType == null)
-                return reader.Read() ? (TDestination)MapRecord(reader, destination) : default(TDestination);
+                return (TDestination)MapRecord(reader, destination);
 
             var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(itemType));
             while (reader.Read())
