@@ -102,6 +102,11 @@ namespace Library.Tests
 
             table.Refresh(false);
             Assert.Equal("Ali", table.DefaultDataTable.Rows.Find(1)["Name"]);
+
+            // A table loaded as not updatable has no key to match rows on: a refresh replaces them.
+            ITable readOnly = _db.LoadTable("SELECT ID, Name FROM People", false);
+            _db.ExecuteNonQuery("INSERT INTO People VALUES (4, 'Zaid')");
+            Assert.Equal(4, readOnly.Refresh(true));
         }
 
         [Fact]
@@ -115,6 +120,14 @@ namespace Library.Tests
             Assert.Contains("has been updated from another one", ex.Message);
             Assert.Equal("Remote", table.DefaultDataTable.Rows.Find(1)["Name"]);
             Assert.Equal(DataRowState.Unchanged, table.DefaultDataTable.Rows.Find(1).RowState);
+
+            // A row deleted here that was changed elsewhere comes back with the other values.
+            new DatabaseSQLite(_file, 3).ExecuteNonQuery("UPDATE People SET Name = 'Remote2' WHERE ID = 2");
+            table.DefaultDataTable.Rows.Find(2).Delete();
+            ex = Assert.Throws<Exception>(() => table.Save());
+            Assert.Contains("has been updated from another one", ex.Message);
+            Assert.Equal("Remote2", table.DefaultDataTable.Rows.Find(2)["Name"]);
+            Assert.Equal(DataRowState.Unchanged, table.DefaultDataTable.Rows.Find(2).RowState);
         }
 
         [Fact]

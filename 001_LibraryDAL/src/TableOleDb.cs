@@ -47,6 +47,13 @@ namespace Library.DAL
                 // da_RowUpdated both need PrimaryKey.
                 m_da.FillSchema(m_dt, SchemaType.Mapped);
 
+                // FillSchema leaves the table unnamed; da_RowUpdated reloads a row from the base
+                // table by this name.
+                m_con.Open();
+                using (OleDbDataReader rdr = m_da.SelectCommand.ExecuteReader(CommandBehavior.KeyInfo | CommandBehavior.SchemaOnly))
+                    m_dt.TableName = rdr.GetSchemaTable().Rows[0]["BaseTableName"].ToString();
+                m_con.Close();
+
                 //No Auto-Generate Update Command When Using Q
                 m_da.UpdateCommand = m_da.DeleteCommand =
                 m_da.InsertCommand = null;
@@ -82,6 +89,10 @@ namespace Library.DAL
             DataTable dt2 = new DataTable();
             m_da.Fill(dt2);
 
+            // Merge matches rows by the primary key; a table loaded without one has its rows
+            // replaced.
+            if (m_dt.PrimaryKey.Length == 0) this.Clear();
+
             // With bPreserveChanges true, local edits are kept over the fresh database values.
             m_dt.Merge(dt2, bPreserveChanges);
 
@@ -107,6 +118,9 @@ namespace Library.DAL
             if (e.RecordsAffected == 0)
             {
                 e.Status = UpdateStatus.SkipCurrentRow;
+
+                // A row deleted here has no current values to read; it is brought back first.
+                if (e.Row.RowState == DataRowState.Deleted) e.Row.RejectChanges();
 
                 //load new copy of remote row
                 object[] pk = new object[m_dt.PrimaryKey.GetLength(0)];
@@ -135,9 +149,9 @@ namespace Library.DAL
                 cmd.CommandText = strCmnd;
                 for (int i = 0; i < pk.Length; i++)
                     cmd.Parameters.AddWithValue("?", pk[i] ?? DBNull.Value);
-                OleDbDataReader rdr2 = cmd.ExecuteReader();
+                using OleDbDataReader rdr2 = cmd.ExecuteReader();
                 // If the row was deleted elsewhere, Read returns false and the indexer below
-                // throws.
+                // throws; the reader is closed all the same.
                 rdr2.Read();
 
                 for (int i = 0; i < m_dt.Columns.Count; i++)

@@ -70,11 +70,15 @@ namespace Library.DAL
         public int Load(string strCommandText, bool bIsTableUpdatable)
         {
             m_da.SelectCommand.CommandText = strCommandText;
+            // A stored-procedure Load before this one left its type and parameters on the command.
+            m_da.SelectCommand.CommandType = CommandType.Text;
+            m_da.SelectCommand.Parameters.Clear();
             m_da.SelectCommand.CommandTimeout = 0;
 
             if (bIsTableUpdatable)
             {
                 m_da.FillSchema(m_dt, SchemaType.Mapped);
+                SetTableName();
                 m_da.UpdateCommand = m_da.InsertCommand = m_da.DeleteCommand = null;
 
                 SqlCommandBuilder cmdBuilder = new SqlCommandBuilder(m_da);
@@ -99,8 +103,7 @@ namespace Library.DAL
         public int Load(string strStoredProcedureName, Dictionary<string, object> dicParameters, bool bIsTableUpdatable)
         {
             m_da.SelectCommand.CommandText = strStoredProcedureName;
-            // CommandType stays StoredProcedure afterwards. A later text Load on this table never
-            // resets it.
+            // CommandType stays StoredProcedure until a later text Load sets it back.
             m_da.SelectCommand.CommandType = CommandType.StoredProcedure;
             m_da.SelectCommand.CommandTimeout = 0;
             // Parameters from the previous procedure call are removed so they are not sent again
@@ -114,6 +117,7 @@ namespace Library.DAL
             if (bIsTableUpdatable)
             {
                 m_da.FillSchema(m_dt, SchemaType.Mapped);
+                SetTableName();
                 m_da.UpdateCommand = m_da.InsertCommand = m_da.DeleteCommand = null;
 
                 SqlCommandBuilder cmdBuilder = new SqlCommandBuilder(m_da);
@@ -141,7 +145,9 @@ namespace Library.DAL
 
             m_da.Fill(dtNewData);
             // When bPreserveChanges is true, edits that have not been saved are kept over the
-            // refreshed database values. The two tables are matched on the primary key.
+            // refreshed database values. The two tables are matched on the primary key, so a table
+            // loaded without one has its rows replaced.
+            if (m_dt.PrimaryKey.Length == 0) Clear();
             m_dt.Merge(dtNewData, bPreserveChanges);
             return m_dt.Rows.Count;
         }
@@ -160,6 +166,18 @@ namespace Library.DAL
             m_dt.Clear();
         }
 
+        /// <summary>
+        /// FillSchema leaves the table unnamed; da_RowUpdated reloads a row from the base table by
+        /// this name.
+        /// </summary>
+        private void SetTableName()
+        {
+            m_con.Open();
+            using (SqlDataReader dReader = m_da.SelectCommand.ExecuteReader(CommandBehavior.KeyInfo | CommandBehavior.SchemaOnly))
+                m_dt.TableName = dReader.GetSchemaTable().Rows[0]["BaseTableName"].ToString();
+            m_con.Close();
+        }
+
         //filter record concurrency
         private void da_RowUpdated(object sender, SqlRowUpdatedEventArgs e)
         {
@@ -167,6 +185,9 @@ namespace Library.DAL
             if (e.RecordsAffected == 0)
             {
                 e.Status = UpdateStatus.SkipCurrentRow;
+
+                // A row deleted here has no current values to read; it is brought back first.
+                if (e.Row.RowState == DataRowState.Deleted) e.Row.RejectChanges();
 
                 object[] aKey = new object[m_dt.PrimaryKey.GetLength(0)];
                 for (int i = 0; i < m_dt.PrimaryKey.GetLength(0); i++) aKey[i] = e.Row.ItemArray[m_dt.PrimaryKey[i].Ordinal];
@@ -191,7 +212,9 @@ namespace Library.DAL
                 cmd.CommandText = strQuery;
                 for (int i = 0; i < aKey.Length; i++) cmd.Parameters.AddWithValue("@pk" + i, aKey[i] ?? DBNull.Value);
                 // The command runs on the connection the adapter already has open during Update.
-                SqlDataReader dReader = cmd.ExecuteReader();
+                using SqlDataReader dReader = cmd.ExecuteReader();
+                // The reader is closed even when the row was deleted elsewhere and the
+                // indexer throws.
                 dReader.Read();
 
                 for (int i = 0; i < m_dt.Columns.Count; i++)

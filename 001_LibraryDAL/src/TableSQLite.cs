@@ -54,6 +54,13 @@ namespace Library.DAL
                 // da_RowUpdated both need PrimaryKey; a query without a key cannot be saved.
                 m_da.FillSchema(m_dt, SchemaType.Mapped);
 
+                // FillSchema leaves the table unnamed; da_RowUpdated reloads a row from the base
+                // table by this name.
+                m_con.Open();
+                using (SQLiteDataReader rdr = m_da.SelectCommand.ExecuteReader(CommandBehavior.KeyInfo | CommandBehavior.SchemaOnly))
+                    m_dt.TableName = rdr.GetSchemaTable().Rows[0]["BaseTableName"].ToString();
+                m_con.Close();
+
                 //No Auto-Generate Update Command When Using Q
                 m_da.UpdateCommand = m_da.DeleteCommand =
                 m_da.InsertCommand = null;
@@ -93,9 +100,12 @@ namespace Library.DAL
         {
 
             // The fresh rows go into a separate table first, so Merge can keep local edits when
-            // bPreserveChanges is true and overwrite them when it is false.
+            // bPreserveChanges is true and overwrite them when it is false. Merge matches rows by
+            // the primary key; a table loaded without one has its rows replaced.
             DataTable dt2 = new DataTable();
             m_da.Fill(dt2);
+
+            if (m_dt.PrimaryKey.Length == 0) this.Clear();
 
             m_dt.Merge(dt2, bPreserveChanges);
 
@@ -125,6 +135,9 @@ namespace Library.DAL
             {
                 e.Status = UpdateStatus.SkipCurrentRow;
 
+                // A row deleted here has no current values to read; it is brought back first.
+                if (e.Row.RowState == DataRowState.Deleted) e.Row.RejectChanges();
+
                 //load new copy of remote row
                 object[] pk = new object[m_dt.PrimaryKey.GetLength(0)];
 
@@ -152,13 +165,13 @@ namespace Library.DAL
                 // one-column key.
                 strCmnd = strCmnd.Remove(strCmnd.Length - 4);
 
-                SQLiteCommand cmd = m_con.CreateCommand();
+                using SQLiteCommand cmd = m_con.CreateCommand();
                 cmd.CommandText = strCmnd;
                 for (int i = 0; i < pk.Length; i++)
                     cmd.Parameters.AddWithValue("@pk" + i, pk[i]);
-                SQLiteDataReader rdr2 = cmd.ExecuteReader();
+                using SQLiteDataReader rdr2 = cmd.ExecuteReader();
                 // If the row was deleted elsewhere, Read returns false and the indexer below
-                // throws.
+                // throws; the reader is closed all the same.
                 rdr2.Read();
 
                 for (int i = 0; i < m_dt.Columns.Count; i++)
