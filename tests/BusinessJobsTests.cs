@@ -402,6 +402,14 @@ namespace Library.Tests
             search.Filter("لا يوجد في الآيات");
             Assert.Equal(0, search.RowsCount);
 
+            // A quote, a wildcard or a bracket in the text matches only itself.
+            search.Filter("الفلق'");
+            Assert.Equal(0, search.RowsCount);
+            search.Filter("قل*الفلق");
+            Assert.Equal(0, search.RowsCount);
+            search.Filter("[ق]ل اعوذ");
+            Assert.Equal(0, search.RowsCount);
+
             // Hafs al-Baqarah 3 is Warsh al-Baqarah 2; Hafs al-Fatihah 1 (the basmala) maps to Warsh's first verse.
             search.Filter("يؤمنون بالغيب");
             var warsh = search.GetQeraMap(search[0], 2);

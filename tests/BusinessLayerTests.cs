@@ -94,6 +94,15 @@ namespace Library.Tests
             Assert.Equal("banana", list[0].Name);
             list.FilterByText("apple", false, "Name", "Note");
             Assert.Equal(new[] { "apple" }, list.ToList().Select(i => i.Name));
+
+            // The text is taken as it is typed: a quote, a wildcard or a bracket matches only itself.
+            list.FilterByText("o'clock", true, "Name");
+            Assert.Equal(0, list.FilterRowsCount);
+            Assert.Null(list.GetCurrentRow());
+            list.FilterByText("[a]pple", false, "Name", "Note");
+            Assert.Equal(0, list.FilterRowsCount);
+            list.FilterByText("a*e", true, "Name", "Note");
+            Assert.Equal(0, list.FilterRowsCount);
             list.FilterClear();
 
             list.Sort("Price", SortTypes.DESC);
@@ -149,6 +158,10 @@ namespace Library.Tests
             Assert.Equal(new[] { "apple pie" }, Enumerable.Range(0, tree.RowsCount).Select(tree.GetText));
             tree.LoadByText("apple", true, false, null);
             Assert.Equal(new[] { "red apple", "green apples", "apple pie" }, Enumerable.Range(0, tree.RowsCount).Select(tree.GetText));
+
+            // No match leaves no current row.
+            tree.LoadByText("pear", true, false, null);
+            Assert.Null(tree.GetCurrentRow());
         }
 
         [Fact]

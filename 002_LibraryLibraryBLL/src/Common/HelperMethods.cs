@@ -158,6 +158,22 @@ namespace Library.Common
             return sb.ToString();
         }
 
+        /// <summary>
+        /// The text as a literal inside a quoted LIKE pattern of a DataView's RowFilter: the quote
+        /// is doubled, and the wildcards * and % and the brackets are each enclosed in brackets.
+        /// </summary>
+        public static string EscapeLikeValue(string strText)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in strText)
+            {
+                if (c == '*' || c == '%' || c == '[' || c == ']') sb.Append("[" + c + "]");
+                else if (c == '\'') sb.Append("''");
+                else sb.Append(c);
+            }
+            return sb.ToString();
+        }
+
         #endregion
 
         #region Color Methods

@@ -95,11 +95,11 @@ namespace Library.LibraryBLL.Base.ResultSet
 		#region Get-Set-View-Methods
 
 		/// <summary>
-		/// Returns null past the end of the view; negative indexes are not checked here.
+		/// Returns null outside the view, as for the position -1 of an empty list.
 		/// </summary>
 		public T GetRow(int nRowIndex)
 		{
-			if (nRowIndex >= m_table.DefaultDataView.Count) return null;
+			if (nRowIndex < 0 || nRowIndex >= m_table.DefaultDataView.Count) return null;
 
 			return HelperMethods.ConvertDataRow<T>(m_table.DefaultDataView[nRowIndex].Row);
 		}
@@ -188,7 +188,8 @@ namespace Library.LibraryBLL.Base.ResultSet
 		public void FilterByText(string strText, bool bIsPartial, string strColName)
 		{
 			string strFilter;
-			// The text goes into the filter unescaped, so a quote in it changes the expression.
+			// The text is escaped, so a quote, a wildcard or a bracket in it matches only itself.
+			strText = HelperMethods.EscapeLikeValue(strText);
 			if (bIsPartial) strFilter = "(" + strColName + " LIKE '%" + strText + "%')";
 			else strFilter = "((" + strColName + " LIKE '" + strText + " %') OR (" + strColName + " LIKE '% " + strText + " %') OR (" + strColName + " LIKE '% " + strText + "') OR (" + strColName + " LIKE '" + strText + "'))";
 
@@ -202,6 +203,7 @@ namespace Library.LibraryBLL.Base.ResultSet
 		public void FilterByText(string strText, bool bIsPartial, params string[] lstColNames)
 		{
 			string strFilter = "";
+			strText = HelperMethods.EscapeLikeValue(strText);
 			foreach (string strColName in lstColNames)
 			{
 				if (bIsPartial) strFilter += "(" + strColName + " LIKE '%" + strText + "%') OR ";

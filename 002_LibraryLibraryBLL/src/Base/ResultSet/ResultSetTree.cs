@@ -164,11 +164,10 @@ namespace Library.LibraryBLL.Base.ResultSet
 
 		public T GetRow(int nRowIndex)
 		{
-			// Bounds come from the raw table but the row is read from the view, so they differ
-			// once the view is sorted or filtered.
-			if (nRowIndex >= m_table.DefaultDataTable.Rows.Count) return null;
+			// Reads the same raw table row as GetField; the position -1 of an empty tree gives null.
+			if (nRowIndex < 0 || nRowIndex >= m_table.DefaultDataTable.Rows.Count) return null;
 
-			return HelperMethods.ConvertDataRow<T>(m_table.DefaultDataView[nRowIndex].Row);
+			return HelperMethods.ConvertDataRow<T>(m_table.DefaultDataTable.Rows[nRowIndex]);
 		}
 
 		public T GetCurrentRow()

@@ -162,7 +162,7 @@ namespace Library.LibraryBLL.Base.Search
 		{
 			searchText = HelperMethods.NormalizeMissSpell2(searchText);
 
-			m_tResults.DataView.RowFilter = "(" + SearchColumns.AyaNormalized + " LIKE '%" + searchText + "%')";
+			m_tResults.DataView.RowFilter = "(" + SearchColumns.AyaNormalized + " LIKE '%" + HelperMethods.EscapeLikeValue(searchText) + "%')";
 
 			// The normalized form is stored, not what the user typed.
 			SearchText = searchText;
