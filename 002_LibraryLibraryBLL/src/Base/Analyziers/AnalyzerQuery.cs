@@ -22,14 +22,14 @@ namespace Library.LibraryBLL.Base.Analyziers
             if (parameters.Length == 0)
                 return false;
             string strQuery = this.m_strQuery;
-            // Replacement runs from Param1 upward, so with ten or more arguments "Param1" also
-            // matches the start of "Param10".
-            for (int i = 0; i < parameters.Length; i++)
+            // Replacement runs from the last ParamN down, so "Param1" never matches the start of
+            // "Param10".
+            for (int i = parameters.Length - 1; i >= 0; i--)
                 strQuery = strQuery.Replace("Param" + (i + 1), Convert.ToString(parameters[i]).Replace("'", "''"));
-            // m_bIsLoading stays true only for the duration of the load.
+            // m_bIsLoading stays true only for the duration of the load, even a failed one.
             m_bIsLoading = true;
-            m_table.Load(strQuery, false);
-            m_bIsLoading = false;
+            try { m_table.Load(strQuery, false); }
+            finally { m_bIsLoading = false; }
             return m_table.DefaultDataView.Count != 0;
         }
     }

@@ -81,8 +81,8 @@ namespace Library.LibraryBLL.Services.Programs
 
 
         /// <summary>
-        /// Walks the Running Object Table and returns the first object whose moniker display name
-        /// equals programId exactly, case included, or null when none matches.
+        /// Walks the Running Object Table and returns the first object registered as the active
+        /// object of programId's class, or null when none matches.
         /// </summary>
         private static object MarshalComObject(string programId)
         {
@@ -90,6 +90,9 @@ namespace Library.LibraryBLL.Services.Programs
             IMoniker moniker = null;
             IRunningObjectTable rot = null;
             IEnumMoniker enumMoniker = null;
+            // An active object is registered under the display name "!" and its class id, such as
+            // "!{000209FF-0000-0000-C000-000000000046}" for Word.Application.
+            string activeName = "!" + Type.GetTypeFromProgID(programId)?.GUID.ToString("B");
             try
             {
                 Marshal.ThrowExceptionForHR(CreateBindCtx(0, out bindCtx));
@@ -104,7 +107,7 @@ namespace Library.LibraryBLL.Services.Programs
                     moniker = monikers[0];
                     string displayName;
                     moniker.GetDisplayName(bindCtx, null, out displayName);
-                    bool isMatch = String.Compare(displayName, programId, StringComparison.Ordinal) == 0;
+                    bool isMatch = String.Compare(displayName, activeName, StringComparison.OrdinalIgnoreCase) == 0;
 
                     if (isMatch)
                     {
@@ -112,6 +115,9 @@ namespace Library.LibraryBLL.Services.Programs
                         rot.GetObject(moniker, out obj);
                         return obj;
                     }
+                    // Each moniker not taken is released before the next one is fetched.
+                    Marshal.ReleaseComObject(moniker);
+                    moniker = null;
                 }
             }
             finally

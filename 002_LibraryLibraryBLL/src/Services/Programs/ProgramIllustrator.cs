@@ -24,12 +24,14 @@ namespace Library.LibraryBLL.Services.Programs
             string filename = Path.GetTempFileName();
 
             var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Library.LibraryBLL.Data.Illustrator.jsx");
-            var manualScript = new StreamReader(stream).ReadToEnd();
+            string manualScript;
+            using (var reader = new StreamReader(stream)) manualScript = reader.ReadToEnd();
 
             File.WriteAllText(filename, GetCommands() + manualScript);
-            // The two null arguments leave the script's own arguments unset.
-            application.DoJavaScriptFile(filename, null, null);
-            File.Delete(filename);
+            // The two null arguments leave the script's own arguments unset. The temp file is
+            // deleted even when the script fails.
+            try { application.DoJavaScriptFile(filename, null, null); }
+            finally { File.Delete(filename); }
 
             ProgressCompletedHandle();
             return true;

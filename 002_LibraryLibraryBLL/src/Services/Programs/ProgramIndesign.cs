@@ -25,7 +25,8 @@ namespace Library.LibraryBLL.Services.Programs
             try
             {
                 var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Library.LibraryBLL.Data.Indesign.jsx");
-                var manualScript = new StreamReader(stream).ReadToEnd();
+                string manualScript;
+                using (var reader = new StreamReader(stream)) manualScript = reader.ReadToEnd();
 
                 // The generated commands come before the embedded script, so its code can use what
                 // the commands set up.

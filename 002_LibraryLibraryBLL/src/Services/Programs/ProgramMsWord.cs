@@ -33,10 +33,10 @@ namespace Library.LibraryBLL.Services.Programs
             // the file round trip. Non-breaking space entities become plain spaces first.
             File.WriteAllText(filename, GetHtml().Replace("&#160;", " "), Encoding.Unicode);
 
-            // The HTML is inserted at the current selection. The temp file is deleted only after
-            // InsertFile returns.
-            application.Selection.Range.InsertFile(filename);
-            File.Delete(filename);
+            // The HTML is inserted at the current selection. The temp file is deleted once
+            // InsertFile returns or fails.
+            try { application.Selection.Range.InsertFile(filename); }
+            finally { File.Delete(filename); }
 
             ProgressCompletedHandle();
             return true;

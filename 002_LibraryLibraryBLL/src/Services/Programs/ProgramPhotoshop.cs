@@ -108,7 +108,8 @@ namespace Library.LibraryBLL.Services.Programs
             {
 
                 var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Library.LibraryBLL.Data.Photoshop.jsx");
-                var code = new StreamReader(stream).ReadToEnd();
+                string code;
+                using (var reader = new StreamReader(stream)) code = reader.ReadToEnd();
                 // The generated commands go before the embedded script so that its code can use
                 // them.
                 File.WriteAllText(tempFileName, GetCommands() + code);
