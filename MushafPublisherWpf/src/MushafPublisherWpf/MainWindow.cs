@@ -170,29 +170,29 @@ namespace MushafPublisherWpf
         /// </summary>
         private OptionsDTO GetOptions()
         {
-            var x = new OptionsDTO();
-            x.QuranFont = SelectedQuranFont;
+            var options = new OptionsDTO();
+            options.QuranFont = SelectedQuranFont;
             // Font sizes are parsed from the ComboBoxItem text.
-            x.QuranFontSize = int.Parse(((ComboBoxItem)cmbQuranFontSize.SelectedItem).Content.ToString());
-            x.IsQuranBold = chkQuranBold.IsChecked.Value;
-            x.QuranColor = Library.Common.Helper.GetColor(cpQuranColor.SelectedColor.Value);
-            x.QuranSpace = (int)sQuranSpaces.Value;
-            x.QuranWaqfColor = Library.Common.Helper.GetColor(cpQuranWaqfColor.SelectedColor.Value);
-            x.QuranPracket = (Prackets)cmbQuranPrackets.SelectedValue;
-            x.QuranHezbSagdaColor = Library.Common.Helper.GetColor(cpQuranHezbSagdaColor.SelectedColor.Value);
+            options.QuranFontSize = int.Parse(((ComboBoxItem)cmbQuranFontSize.SelectedItem).Content.ToString());
+            options.IsQuranBold = chkQuranBold.IsChecked.Value;
+            options.QuranColor = Library.Common.Helper.GetColor(cpQuranColor.SelectedColor.Value);
+            options.QuranSpace = (int)sQuranSpaces.Value;
+            options.QuranWaqfColor = Library.Common.Helper.GetColor(cpQuranWaqfColor.SelectedColor.Value);
+            options.QuranPracket = (Prackets)cmbQuranPrackets.SelectedValue;
+            options.QuranHezbSagdaColor = Library.Common.Helper.GetColor(cpQuranHezbSagdaColor.SelectedColor.Value);
 
-            x.IsBeforeTakhreejKal = chkBeforeTakhreejKal.IsChecked.Value;
-            x.IsBeforeTakhreejBasmala = chkBeforeTakhreejBasmala.IsChecked.Value;
-            x.IsBeforeTakhreejEstyaza = chkBeforeTakhreejEstyaza.IsChecked.Value;
-            x.TakhreejLine = SelectedTakhreejLine;
-            x.TakhreejFontName = ((FontFamily)cmbTakhreejFontName.SelectedItem).Source;
-            x.TakhreejFontSize = int.Parse(((ComboBoxItem)cmbTakhreejFontSize.SelectedItem).Content.ToString());
-            x.TakhreejColor = Library.Common.Helper.GetColor(cpTakhreejColor.SelectedColor.Value);
+            options.IsBeforeTakhreejKal = chkBeforeTakhreejKal.IsChecked.Value;
+            options.IsBeforeTakhreejBasmala = chkBeforeTakhreejBasmala.IsChecked.Value;
+            options.IsBeforeTakhreejEstyaza = chkBeforeTakhreejEstyaza.IsChecked.Value;
+            options.TakhreejLine = SelectedTakhreejLine;
+            options.TakhreejFontName = ((FontFamily)cmbTakhreejFontName.SelectedItem).Source;
+            options.TakhreejFontSize = int.Parse(((ComboBoxItem)cmbTakhreejFontSize.SelectedItem).Content.ToString());
+            options.TakhreejColor = Library.Common.Helper.GetColor(cpTakhreejColor.SelectedColor.Value);
 
             // The preset name is the combo's typed text, not its selected item.
-            x.Name = cmbOptionsName.Text;
+            options.Name = cmbOptionsName.Text;
 
-            return x;
+            return options;
         }
         /// <summary>
         /// Each assignment here fires that control's change handler, so the preview may be rebuilt
@@ -315,10 +315,10 @@ namespace MushafPublisherWpf
         {
             if (!_isPreviewEnabled || cmbQeraat.SelectedValue == null)
                 return;
-            OptionsDTO o = GetOptions();
+            OptionsDTO options = GetOptions();
             int qeraId = (int)cmbQeraat.SelectedValue;
-            string z = Library.LibraryBLL.Singleton.Instance.Qeraat.GetQeraPreview(qeraId, o);
-            wbOptions.NavigateToString(z);
+            string preview = Library.LibraryBLL.Singleton.Instance.Qeraat.GetQeraPreview(qeraId, options);
+            wbOptions.NavigateToString(preview);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -886,16 +886,16 @@ namespace MushafPublisherWpf
                 return;
 
             btnOptionsSave.IsEnabled = btnOptionsDelete.IsEnabled = (cmbOptionsName.SelectedIndex != 0);
-            var x = Library.LibraryBLL.Singleton.Instance.Options[cmbOptionsName.SelectedIndex];
-            SetOptions(x);
+            var options = Library.LibraryBLL.Singleton.Instance.Options[cmbOptionsName.SelectedIndex];
+            SetOptions(options);
         }
         private void btnOptionsSave_Click(object sender, RoutedEventArgs e)
         {
             if (cmbOptionsName.SelectedIndex == -1)
                 return;
 
-            var x = GetOptions();
-            Library.LibraryBLL.Singleton.Instance.Options.Update(cmbOptionsName.SelectedIndex, x);
+            var options = GetOptions();
+            Library.LibraryBLL.Singleton.Instance.Options.Update(cmbOptionsName.SelectedIndex, options);
         }
         private void btnOptionsNew_Click(object sender, RoutedEventArgs e)
         {
@@ -905,10 +905,10 @@ namespace MushafPublisherWpf
             {
                 var name = win.tbValue.Text;
 
-                var x = GetOptions();
-                x.Name = name;
+                var options = GetOptions();
+                options.Name = name;
 
-                Library.LibraryBLL.Singleton.Instance.Options.Add(x);
+                Library.LibraryBLL.Singleton.Instance.Options.Add(options);
                 // The new preset is selected by name, since SelectedValuePath is Name. With
                 // duplicate names, the first match is selected.
                 cmbOptionsName.SelectedValue = name;

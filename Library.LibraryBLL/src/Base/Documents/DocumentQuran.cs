@@ -147,20 +147,20 @@ namespace Library.LibraryBLL.Base.Documents
         /// </summary>
         public bool LoadNextPage()
         {
-            int num = this.Current.PageNum + 1;
-            if (num > _pageNumberEnd)
+            int nPageID = this.Current.PageNum + 1;
+            if (nPageID > _pageNumberEnd)
                 return false;
-            return this.LoadByPage(Current.QeraId, num);
+            return this.LoadByPage(Current.QeraId, nPageID);
         }
         /// <summary>
         /// Returns false without querying when already on the first page.
         /// </summary>
         public bool LoadPreviousPage()
         {
-            int num = this.Current.PageNum - 1;
-            if (num < _pageNumberBegin)
+            int nPageID = this.Current.PageNum - 1;
+            if (nPageID < _pageNumberBegin)
                 return false;
-            return this.LoadByPage(Current.QeraId, num);
+            return this.LoadByPage(Current.QeraId, nPageID);
         }
         /// <summary>
         /// Loads the page holding the given sura and verse; returns false when that verse has no

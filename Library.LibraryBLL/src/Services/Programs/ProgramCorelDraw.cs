@@ -15,17 +15,17 @@ namespace Library.LibraryBLL.Services.Programs
 
         public override bool Export()
         {
-            dynamic obj = GetApplication("CorelDraw.Application");
-            if (obj == null) return false;
+            dynamic application = GetApplication("CorelDraw.Application");
+            if (application == null) return false;
 
-            obj.Visible = true;
+            application.Visible = true;
             try
             {
-                if (obj.Documents.Count == 0)
+                if (application.Documents.Count == 0)
                 {
-                    obj.CreateDocument();
+                    application.CreateDocument();
                 }
-                var document = obj.ActiveDocument;
+                var document = application.ActiveDocument;
                 var shape = document.ActiveShape();
                 // Any other shape, or no selection, gets a new text block inset by one unit on
                 // each page edge.
