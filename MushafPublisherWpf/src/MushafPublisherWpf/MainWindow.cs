@@ -97,7 +97,7 @@ namespace MushafPublisherWpf
                     if (range != null)
                     {
                         // The range is read through dynamic, so HtmlText is bound at run time.
-                        dynamic selRange = range as dynamic;
+                        dynamic selRange = range;
 
                         if (selRange != null)
                         {
@@ -808,7 +808,7 @@ namespace MushafPublisherWpf
 
             // The range is passed as the word IDs held in the two Tags, together with the options
             // currently on screen. winProgress runs the program as a modal dialog.
-            var program = Library.LibraryBLL.Singleton.Instance.Qeraat.CreateProgram((Library.LibraryBLL.Services.Programs.ProgramType)cmbProgram.SelectedValue, (int)cmbQeraat.SelectedValue, (int)((ComboBoxItem)cmbWordFrom.SelectedItem).Tag, (int)((ComboBoxItem)cmbWordTo.SelectedItem).Tag, GetOptions());
+            var program = Library.LibraryBLL.Singleton.Instance.Qeraat.CreateProgram((ProgramType)cmbProgram.SelectedValue, (int)cmbQeraat.SelectedValue, (int)((ComboBoxItem)cmbWordFrom.SelectedItem).Tag, (int)((ComboBoxItem)cmbWordTo.SelectedItem).Tag, GetOptions());
             Forms.winProgress w = new Forms.winProgress(program);
             w.Title = Title;
             w.ShowDialog();

@@ -36,7 +36,7 @@ namespace Library.LibraryBLL.Services.Programs
                 dynamic textBox = slide.Shapes.AddTextbox(1, 10, 10, presentation.PageSetup.SlideWidth - 20, presentation.PageSetup.SlideHeight - 2);
                 textBox.TextEffect.Alignment = 2;
                 textBox.TextFrame.TextRange.ParagraphFormat.LineRuleWithin = -1;
-                textBox.TextFrame.TextRange.ParagraphFormat.SpaceWithin = (float)1.7;
+                textBox.TextFrame.TextRange.ParagraphFormat.SpaceWithin = 1.7f;
                 textBox.TextFrame.TextRange.ParagraphFormat.TextDirection = 2;
                 // An empty export list throws here, and the catch below turns that into a false
                 // result.
@@ -67,8 +67,8 @@ namespace Library.LibraryBLL.Services.Programs
                 // This flushes the last run, which the loop only accumulates and never writes.
                 if (text.Length != 0)
                     Write(textBox, text, fontName, size, isBold, fontColor);
-                SolveRtlProblem(textBox, ' '.ToString());
-                SolveRtlProblem(textBox, '\u00A0'.ToString());
+                SolveRtlProblem(textBox, " ");
+                SolveRtlProblem(textBox, "\u00A0");
                 ProgressCompletedHandle();
                 return true;
             }

@@ -43,7 +43,7 @@ namespace Library.LibraryBLL.Services.Programs
                 switch (expInfo.Type)
                 {
                     case ExportType.Introduction:
-                        commands += GetCommand(expInfo.Text.Trim(), expInfo.FontName, expInfo.Fontsize, expInfo.IsFontBold, expInfo.FontColor, new object[] { "\"Quran Begining\"" });
+                        commands += GetCommand(expInfo.Text.Trim(), expInfo.FontName, expInfo.Fontsize, expInfo.IsFontBold, expInfo.FontColor, "\"Quran Begining\"");
                         // Takes the font of the next export, so an Introduction must not be the
                         // last item or the index goes out of range.
                         fi_FontName = _exports[i + 1].FontName;
@@ -56,7 +56,7 @@ namespace Library.LibraryBLL.Services.Programs
                         // page's name before starting a new one.
                         if (fi_FontName != expInfo.FontName || fi_PageNum != expInfo.PageNum)
                         {
-                            commands += GetCommand(fi_Text, fi_FontName, fi_FontSize, fi_IsBold, fi_FontColor, new object[] { "\"Quran Page " + fi_PageNum + "\"" });
+                            commands += GetCommand(fi_Text, fi_FontName, fi_FontSize, fi_IsBold, fi_FontColor, "\"Quran Page " + fi_PageNum + "\"");
                             fi_Text = "";
                             fi_FontName = expInfo.FontName;
                             fi_PageNum = expInfo.PageNum;
@@ -76,9 +76,9 @@ namespace Library.LibraryBLL.Services.Programs
                     case ExportType.Takhreej:
                         // A Takhreej item first flushes the pending page text, even when it is
                         // empty, so references follow the page they belong to.
-                        commands += GetCommand(fi_Text, fi_FontName, fi_FontSize, fi_IsBold, fi_FontColor, new object[] { "\"Quran Page " + fi_PageNum + "\"" });
+                        commands += GetCommand(fi_Text, fi_FontName, fi_FontSize, fi_IsBold, fi_FontColor, "\"Quran Page " + fi_PageNum + "\"");
                         fi_Text = "";
-                        commands += GetCommand(expInfo.Text.Trim(), expInfo.FontName, expInfo.Fontsize, expInfo.IsFontBold, expInfo.FontColor, new object[] { "\"Quran Takhreej\"" });
+                        commands += GetCommand(expInfo.Text.Trim(), expInfo.FontName, expInfo.Fontsize, expInfo.IsFontBold, expInfo.FontColor, "\"Quran Takhreej\"");
                         break;
                     default:
                         throw new NotImplementedException();
@@ -87,7 +87,7 @@ namespace Library.LibraryBLL.Services.Programs
             }
             // Emits the batch still open after the loop; an empty one is skipped.
             if (fi_Text.Length != 0)
-                commands += GetCommand(fi_Text, fi_FontName, fi_FontSize, fi_IsBold, fi_FontColor, new object[] { "\"Quran Page " + fi_PageNum + "\"" });
+                commands += GetCommand(fi_Text, fi_FontName, fi_FontSize, fi_IsBold, fi_FontColor, "\"Quran Page " + fi_PageNum + "\"");
             return commands;
         }
 
