@@ -83,7 +83,7 @@ namespace Library.Tests
             return Regex.Match(m.Value, "class=\"([^\"]*)\"").Groups[1].Value;
         }
 
-        // ---------------------------------------------------------------- B3 languages
+        // ---------------------------------------------------------------- languages
 
         [Fact]
         public void Languages_ListAndTheCurrentLanguageKeptInTheRegistry()
@@ -152,7 +152,7 @@ namespace Library.Tests
             }
         }
 
-        // ---------------------------------------------------------------- B4 readings
+        // ---------------------------------------------------------------- readings
 
         [Fact]
         public void Readings_OfALanguage_SurasOfAReading_WordsOfAVerse()
@@ -182,7 +182,7 @@ namespace Library.Tests
             Assert.Throws<KeyNotFoundException>(() => qeraat.LoadSwarByQera(3, 1));
         }
 
-        // ---------------------------------------------------------------- B5 page view
+        // ---------------------------------------------------------------- page view
 
         // DocumentQuran finds the page transform at BaseDirectory + DisplayImagesPath + file name.
         // The program's own domain has a base directory ending with a separator; the domain the
@@ -378,7 +378,7 @@ namespace Library.Tests
             }
         }
 
-        // ---------------------------------------------------------------- B6 search
+        // ---------------------------------------------------------------- search
 
         [Fact]
         public void Search_Filter_FindsVersesWhateverTheSpelling_AndMapsThemToTheOtherReading()
@@ -428,7 +428,7 @@ namespace Library.Tests
             Assert.Equal(2, back.AyaNum);
         }
 
-        // ---------------------------------------------------------------- B8 preview
+        // ---------------------------------------------------------------- preview
 
         [Fact]
         public void Preview_CarriesTheOptionsFontSizeColourAndBrackets()
@@ -466,7 +466,7 @@ namespace Library.Tests
             Assert.Throws<KeyNotFoundException>(() => qeraat.GetQeraPreview(3, options));
         }
 
-        // ---------------------------------------------------------------- B9 export
+        // ---------------------------------------------------------------- export
 
         [Fact]
         public void Export_ToMsWord_OverASuraChange_HoldsBothSurasTheirBasmalaAndCitations()
